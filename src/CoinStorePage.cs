@@ -1,5 +1,4 @@
 using UnityEngine;
-using Challenges;
 using System;
 
 public class CoinStorePage : Page

@@ -13,6 +13,7 @@ public class MainPage : Page
     private static float kCloudSpeed = 0.35f;
     FButton _leaderboardButton;
     private FButton _infoButton;
+    FButton _changeCharacterButton;
     Twirliebird _bird;
     List<FSprite> _cloudSprites;
     int _lastCloudSpriteIndex;
@@ -84,6 +85,13 @@ public class MainPage : Page
         {
             _soundOnButton.isVisible = false;
         }
+        
+        _changeCharacterButton = new FButton("ChangeCharacterButton");
+        AddChild(_changeCharacterButton);
+        _changeCharacterButton.x = _soundOnButton.x + _changeCharacterButton.sprite.width + Futile.screen.halfWidth * 0.02f;
+        _changeCharacterButton.y = _infoButton.y;
+        _changeCharacterButton.sortZ = 10;
+        _changeCharacterButton.SignalRelease += this.HandleChangeCharacterButton;
         
         _leaderboardButton = new FButton("LeaderboardButton");
         AddChild(_leaderboardButton);
@@ -271,5 +279,6 @@ public class MainPage : Page
         EnableButton(_facebookButton, enabled);
         EnableButton(_infoButton, enabled);
         EnableButton(_leaderboardButton, enabled);
+        EnableButton(_changeCharacterButton, enabled);
     }
 }

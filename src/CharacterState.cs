@@ -1,0 +1,6 @@
+public enum CharacterState
+{
+	CharacterStateUp,
+	CharacterStateDown,
+	CharacterStateDeath
+}

@@ -1,0 +1,9 @@
+public enum PageType
+{
+	MainPage,
+	GamePage,
+	InfoPage,
+	StorePage,
+	CharacterPage,
+	CoinStorePage
+}
