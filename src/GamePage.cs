@@ -752,18 +752,12 @@ public class GamePage : Page, FSingleTouchableInterface
 			RemoveChild(removeSprite);
 	}
 	/// <summary>
-	/// Raises the displayed score by one per tick, and the coin label while it is still below the
-	/// run count, re-arming itself until both are caught up. A rotation-to-0 tween on the bird
-	/// serves as the delay.
+	/// Raises the displayed score by one per tick (the coin label is counted up by the landing
+	/// coins), re-arming itself until both are caught up. A rotation-to-0 tween on the bird serves
+	/// as the delay.
 	/// </summary>
 	private void GameOverScoreIncCallback(AbstractTween tween)
 	{
-		if (_coinsCollected > _gameOverCoinCount)
-		{
-			_gameOverCoinCount++;
-			_gameOverCoinLabel.text = _gameOverCoinCount.ToString();
-		}
-		
 		if (_obsticalsPassed > _gameOverObsticalCount)
 		{
 			_gameOverObsticalCount++;	

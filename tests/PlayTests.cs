@@ -47,7 +47,8 @@ public class PlayTests : GameTest
 	[Fact]
 	public void PassingObsticalsScoresCoinsCountUpIntoTheTotalAndABetterScoreIsKept()
 	{
-		PlayerPrefs.SetInt("Coins", 7);
+		// Doubled, the coins are enough for the count-up to run alongside the score's.
+		PlayerPrefs.SetInt("CoinDoubler", 1);
 		StartInvisible();
 		Fly(9);
 		Device.Wait(9);
@@ -56,7 +57,7 @@ public class PlayTests : GameTest
 		Assert.True(score >= 1, "no obstical passed");
 		Assert.Contains("[score] " + score + " submitted", Printed);
 		Assert.Equal(score, Pref("HighScore"));
-		Assert.True(Pref("Coins") > 7, "no coin collected");
+		Assert.True(Pref("Coins") >= 4, "too few coins collected");
 		Assert.Contains("label \"" + Pref("Coins") + "\"", Screen);
 	}
 
