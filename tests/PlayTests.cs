@@ -202,6 +202,7 @@ public class PlayTests : GameTest
 		Die();
 		Press("PowerupTiny2");
 		Assert.Equal(0, Pref("RevivePowerups"));
+		Assert.Contains("[achievement] YOUR_ACHIEVEMENT_ID_5 unlocked", Printed);
 		Assert.DoesNotContain("Game Over!", Screen);
 		float y = Bird.y;
 		Device.Wait(0.1f);

@@ -68,12 +68,13 @@ public class StoreTests : GameTest
 		Assert.Equal(1200, PlayerPrefs.GetInt("Coins"));
 
 		Press("Buy Coins");
+		Press("2400 Coins");
 		Press("4800 Coins");
 		Press("12000 Coins");
 		Press("Coin Doubler");
-		Assert.Equal(18000, PlayerPrefs.GetInt("Coins"));
+		Assert.Equal(20400, PlayerPrefs.GetInt("Coins"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CoinDoubler"));
-		Assert.Contains("label \"18000\"", Screen);
+		Assert.Contains("label \"20400\"", Screen);
 		Press("BackButton");
 		Assert.Contains("\"Coin Doubler\" \"Every coin counts twice\" \"Active\"", Screen);
 	}

@@ -20,7 +20,6 @@ public class FNode
 	internal int depth;
 	internal bool isSingleTouchable;
 	private Action _updateHandler;
-	private Action<bool> _resizeHandler;
 
 	public FContainer container { get; internal set; }
 
@@ -53,9 +52,9 @@ public class FNode
 		_updateHandler = handler;
 	}
 
+	// The device's screen never changes size, so the handler is never called.
 	public void ListenForResize(Action<bool> handler)
 	{
-		_resizeHandler = handler;
 	}
 
 	public void EnableSingleTouch()

@@ -7,10 +7,16 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
+public class FResolutionLevel
+{
+	public float maxLength;
+	public float displayScale;
+	public string resourceSuffix;
+}
+
 public class FutileParams
 {
-	internal List<float[]> resolutionLevels = new List<float[]>();
-	internal List<string> resourceSuffixes = new List<string>();
+	internal List<FResolutionLevel> resolutionLevels = new List<FResolutionLevel>();
 	public Vector2 origin;
 
 	public FutileParams(bool supportsLandscapeLeft, bool supportsLandscapeRight, bool supportsPortrait, bool supportsPortraitUpsideDown)
@@ -19,8 +25,11 @@ public class FutileParams
 
 	public void AddResolutionLevel(float maxLength, float displayScale, float resourceScale, string resourceSuffix)
 	{
-		resolutionLevels.Add(new float[] { maxLength, displayScale, resourceScale });
-		resourceSuffixes.Add(resourceSuffix);
+		FResolutionLevel level = new FResolutionLevel();
+		level.maxLength = maxLength;
+		level.displayScale = displayScale;
+		level.resourceSuffix = resourceSuffix;
+		resolutionLevels.Add(level);
 	}
 }
 
@@ -98,17 +107,19 @@ public class Futile : MonoBehaviour
 		instance = this;
 	}
 
+	private void OnDestroy()
+	{
+		instance = null;
+		stage = null;
+	}
+
 	// Takes the first level whose length reaches the device's longer side, else the last one.
 	public void Init(FutileParams futileParams)
 	{
-		int level = futileParams.resolutionLevels.Count - 1;
-		for (int i = level; i >= 0; i--)
-		{
-			if (futileParams.resolutionLevels[i][0] >= Math.Max(kDeviceWidth, kDeviceHeight))
-				level = i;
-		}
-		_displayScale = futileParams.resolutionLevels[level][1];
-		resourceSuffix = futileParams.resourceSuffixes[level];
+		List<FResolutionLevel> levels = futileParams.resolutionLevels;
+		FResolutionLevel level = levels.FirstOrDefault(candidate => candidate.maxLength >= Math.Max(kDeviceWidth, kDeviceHeight)) ?? levels.Last();
+		_displayScale = level.displayScale;
+		resourceSuffix = level.resourceSuffix;
 		screen = new FScreen(kDeviceWidth / _displayScale, kDeviceHeight / _displayScale);
 		stage = new FStage();
 		atlasManager = new FAtlasManager();
