@@ -749,7 +749,7 @@ public class GamePage : Page, FSingleTouchableInterface
 			Go.to(removeSprite, kCoinAwardTime, new TweenConfig().floatProp("x", _gameOverCoinSprite.x).floatProp("y", _gameOverCoinSprite.y).onComplete(CoinAwardCallback));
 		}
 		else
-			RemoveChild(removeSprite);
+			removeSprite.container.RemoveChild(removeSprite);
 	}
 	/// <summary>
 	/// Raises the displayed score by one per tick (the coin label is counted up by the landing

@@ -46,7 +46,7 @@ public class MainPage : Page
         titleSprite.x = Futile.screen.width * 1.1f + titleSprite.textureRect.width / 2;
         
         TweenChain titleChain = new TweenChain();
-        titleChain.append(new Tween(titleSprite, 0.25f, new TweenConfig().floatProp("x", titleSprite.y)));
+        titleChain.append(new Tween(titleSprite, 0.25f, new TweenConfig().floatProp("x", startPos.x)));
         titleChain.append(new Tween(titleSprite, 0.15f, new TweenConfig().floatProp("x", startPos.x)));
         titleChain.append(new Tween(titleSprite, 0.12f, new TweenConfig().floatProp("x", startPos.x - startPos.x*.1f)));
         titleChain.append(new Tween(titleSprite, 0.1f, new TweenConfig().floatProp("x", startPos.x)));
