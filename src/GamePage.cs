@@ -303,8 +303,8 @@ public class GamePage : Page, FSingleTouchableInterface
 			_bird.isInvisible = true;
 			// Both tweens share id 100. The rotation tween changes nothing visible; it is a timer
 			// that ends the power-up after kBoostInvisibleDuration.
-			Go.to(_bird, 1.5f, new TweenConfig().setId(100).floatProp("alpha", 0.47f));
-			Go.to(_bird, kBoostInvisibleDuration, new TweenConfig().setId(100).floatProp("rotation", 0f).onComplete(EndPowerup));
+			Go.to(_bird, 1.5f, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("alpha", 0.47f));
+			Go.to(_bird, kBoostInvisibleDuration, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("rotation", 0f).onComplete(EndPowerup));
 		
 			// Using the boost starts the run straight away. StartGame also removes this button.
 			StartGame();
@@ -686,7 +686,7 @@ public class GamePage : Page, FSingleTouchableInterface
 				else
 					Main.instance.ShowAd("Game dialog");
 				
-				Prime31.PlayGameServices.submitScore("YOUR_LEADERBOARD_ID", (long)_obsticalsPassed, string.Empty);
+				Prime31.PlayGameServices.submitScore("YOUR_LEADERBOARD_ID", _obsticalsPassed, string.Empty);
 				break;
 			}
 		}
@@ -717,8 +717,8 @@ public class GamePage : Page, FSingleTouchableInterface
 			RemoveDialog();
 			
 			_bird.isInvisible = true;
-			Go.to(_bird, 1.5f, new TweenConfig().setId(100).floatProp("alpha", 0.47f));
-			Go.to(_bird, kReviveInvisibleDuration, new TweenConfig().setId(100).floatProp("rotation", 0f).onComplete(EndPowerup));
+			Go.to(_bird, 1.5f, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("alpha", 0.47f));
+			Go.to(_bird, kReviveInvisibleDuration, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("rotation", 0f).onComplete(EndPowerup));
 		
 			FlapBird();
 		}

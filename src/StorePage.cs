@@ -24,7 +24,7 @@ public class StorePage : Page
 			string[] parts = item.localizedTitle.Split(new char[]{'('},System.StringSplitOptions.RemoveEmptyEntries);
 			if(parts.Length > 0)
 			{
-				returnString = parts[0].TrimEnd(new char[0]);
+				returnString = parts[0].TrimEnd();
 			}
 		}
 		return returnString;

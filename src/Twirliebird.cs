@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Twirliebird : FContainer
 {
-	private static int kPowerupTweenId = 100;
+	public static int kPowerupTweenId = 100;
 	private static string[] kAnimationNames = new string[] { "Up", "Down", "Death" };
 	
 	private FAnimatedSprite _sprite;
