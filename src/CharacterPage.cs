@@ -229,9 +229,9 @@ public class CharacterPage : Page
 			}
 		}
 		
-		PurchasableItem i = Unibiller.GetPurchasableItemById (_purchaseId);
+		PurchasableItem item = Unibiller.GetPurchasableItemById (_purchaseId);
 		
-		FLabel cheeseLabel = new FLabel("Chalkduster", string.Format("You need {0} more cheese to complete your purchase.\nBuy {1} cheese for {2}?", deficit, cheeseNeeded, i.localizedPriceString));
+		FLabel cheeseLabel = new FLabel("Chalkduster", string.Format("You need {0} more cheese to complete your purchase.\nBuy {1} cheese for {2}?", deficit, cheeseNeeded, item.localizedPriceString));
 		cheeseLabel.x = Futile.screen.halfWidth;
 		cheeseLabel.y = Main.instance.halfHeight;
 		cheeseLabel.scale = 0.6f;

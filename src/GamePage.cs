@@ -78,7 +78,7 @@ public class GamePage : Page, FSingleTouchableInterface
 	private FSprite _gameOverCoinSprite;
 	private FButton _boostInvisible;
 	private FContainer _dialog;
-	private int _freeCoinCoint = 0;
+	private int _freeCoinCount = 0;
 	private FAnimatedSprite _animatedFeatherExplosion;
 	#endregion
 	
@@ -317,13 +317,13 @@ public class GamePage : Page, FSingleTouchableInterface
 	{
 		// Flickers the bird's alpha four ping-pong iterations, then clears invisibility in the
 		// completion callback.
-		TweenChain a = new TweenChain();
-		a.setIterations(4, LoopType.PingPong);
-		a.setOnCompleteHandler(PowerupFinishedCallback);
-		a.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 1f),null));
-		a.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 0.47f),null));
-		a.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 1),null));
-		a.play();
+		TweenChain flickerChain = new TweenChain();
+		flickerChain.setIterations(4, LoopType.PingPong);
+		flickerChain.setOnCompleteHandler(PowerupFinishedCallback);
+		flickerChain.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 1f),null));
+		flickerChain.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 0.47f),null));
+		flickerChain.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("alpha", 1),null));
+		flickerChain.play();
 	}
 	private void PowerupFinishedCallback(AbstractTween tween)
 	{
@@ -341,10 +341,10 @@ public class GamePage : Page, FSingleTouchableInterface
 		_floor = new Rect(0,0,Futile.screen.width, ground.height);
 		
 		// Columns
-		int colIndex = (int)(Futile.screen.width / ground.width) + kColumnBuffers;
-		_columns = new Column[colIndex];
+		int columnCount = (int)(Futile.screen.width / ground.width) + kColumnBuffers;
+		_columns = new Column[columnCount];
 		float xPos = ground.width / 2;
-		for (int i = 0; i < colIndex; i++) {
+		for (int i = 0; i < columnCount; i++) {
 			
 			_columns[i] = new Column(kShowCollissionBodies,kGapFactor);
 			_columns[i].x = xPos;
@@ -353,15 +353,15 @@ public class GamePage : Page, FSingleTouchableInterface
 			
 			AddChild(_columns[i]);
 			
-			FSprite b = _columns[i].Bullet;
-			b.sortZ = _bird.sortZ;
-			AddChild(b);
+			FSprite bullet = _columns[i].Bullet;
+			bullet.sortZ = _bird.sortZ;
+			AddChild(bullet);
 			
 			xPos += ground.width;
 			_columns[i].Reset(false);
 		}
 		
-		_lastColumnIndex = colIndex - 1;
+		_lastColumnIndex = columnCount - 1;
 		
 		//Background sprite
 		float mountainXPos = 0.0f;
@@ -645,7 +645,7 @@ public class GamePage : Page, FSingleTouchableInterface
 				highScoreLabelValue.y = bestLabel.y;
 				_menuDialog.AddChild(highScoreLabelValue);
 				
-				// Revive - Game over prior coint count
+				// Revive - Game over prior coin count
 				_gameOverCoinCount = 0;
 
 				// Invisible - game over passed obstical count 
@@ -725,7 +725,7 @@ public class GamePage : Page, FSingleTouchableInterface
 		else
 			PromptPurchasePowerups();
 	}
-	private void FeatherExplosionAniamtionFinishedCallback(AbstractTween tween)
+	private void FeatherExplosionAnimationFinishedCallback(AbstractTween tween)
 	{
 		_animatedFeatherExplosion.pause(false);
 		_animatedFeatherExplosion.isVisible = false;
@@ -843,11 +843,11 @@ public class GamePage : Page, FSingleTouchableInterface
 	private void UpdatePlayer()
 	{
 		// Bird Movement
-		Vector2 _gravity = new Vector2(0, kGravity);
+		Vector2 gravity = new Vector2(0, kGravity);
 		// Simple Euler step: gravity changes the velocity first, then the velocity moves the bird.
 		// A flap resets the vertical velocity to kImpulse, 400, which gravity of -1500 cancels in
 		// about 0.27 s.
-		Vector2 gravityStep = new Vector2(_gravity.x * _dt, _gravity.y * _dt);
+		Vector2 gravityStep = new Vector2(gravity.x * _dt, gravity.y * _dt);
 		_playerVelocity = new Vector2(_playerVelocity.x + gravityStep.x, _playerVelocity.y + gravityStep.y);
 		
 		Vector2 stepVelocity = new Vector2(_playerVelocity.x * _dt, _playerVelocity.y * _dt);
@@ -1105,10 +1105,10 @@ public class GamePage : Page, FSingleTouchableInterface
 								_columns[i].ShotDone = true;
 								return;
 							} else {
-								Rect temp = new Rect(bullet.x, bullet.y, bullet.width, bullet.height);
+								Rect bulletRect = new Rect(bullet.x, bullet.y, bullet.width, bullet.height);
 								// Invisibility protects against bullets as well as obstacles, but
 								// the ground still bounces the bird instead of killing it.
-								if (!_bird.isInvisible && temp.CheckIntersect(birdRect)) {
+								if (!_bird.isInvisible && bulletRect.CheckIntersect(birdRect)) {
 									bullet.isVisible = false;
 									_columns[i].ShotDone = true;
 									KillBird();
@@ -1297,7 +1297,7 @@ public class GamePage : Page, FSingleTouchableInterface
 		
 		// Tweening rotation to 0 on the explosion is a pure timer: after 0.3 s the callback pauses
 		// and hides the animation.
-		Go.to(_animatedFeatherExplosion, 0.3f, new TweenConfig().floatProp("rotation", 0).onComplete(FeatherExplosionAniamtionFinishedCallback));
+		Go.to(_animatedFeatherExplosion, 0.3f, new TweenConfig().floatProp("rotation", 0).onComplete(FeatherExplosionAnimationFinishedCallback));
 		Go.to(_bird, animateTime, new TweenConfig().floatProp("y", deathFloor).onComplete(DeathFinishedCallback));
 		ShakeUtil.Go(Main.instance.CurrentPage, animateTime, Main.instance.halfHeight / 100);
 	}

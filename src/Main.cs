@@ -65,13 +65,13 @@ public class Main : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		bool disable = true;
+		bool enabled = true;
 		
 		if(_currentPage != null)
-			_currentPage.Enabled(disable);
+			_currentPage.Enabled(enabled);
 		
-		EnableButton(_moreButton, disable);
-		EnableButton(_storeButton, disable);
+		EnableButton(_moreButton, enabled);
+		EnableButton(_storeButton, enabled);
 	}
 	
 	public void Update()

@@ -131,11 +131,11 @@ public class MainPage : Page
         _bird.y = Main.instance.halfHeight + (startPos.y-Main.instance.halfHeight)/2.0f;
         _bird.sortZ = 6;
         AddChild(_bird);
-        TweenChain c = new TweenChain();
-        c.setIterations(-1, LoopType.PingPong);
-        c.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("x", _bird.x+_bird.GetSize().width/12).floatProp("y", _bird.y+_bird.GetSize().height/8)));
-        c.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("x", _bird.x-_bird.GetSize().width/12).floatProp("y", _bird.y-_bird.GetSize().height/8)));
-        c.play();
+        TweenChain birdChain = new TweenChain();
+        birdChain.setIterations(-1, LoopType.PingPong);
+        birdChain.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("x", _bird.x+_bird.GetSize().width/12).floatProp("y", _bird.y+_bird.GetSize().height/8)));
+        birdChain.append(new Tween(_bird, 0.25f, new TweenConfig().floatProp("x", _bird.x-_bird.GetSize().width/12).floatProp("y", _bird.y-_bird.GetSize().height/8)));
+        birdChain.play();
         _bird.setState(CharacterState.CharacterStateUp, false);
         
         _cloudSprites = new List<FSprite>();
@@ -148,8 +148,8 @@ public class MainPage : Page
         while (cloudX < Futile.screen.width * 1.5f)
         {
             string cloudName = "Cloud_01";
-            int randomCloudGrass = UnityEngine.Random.Range (0, 5);
-            switch (randomCloudGrass)
+            int randomCloud = UnityEngine.Random.Range (0, 5);
+            switch (randomCloud)
             {
             case 0:
                 cloudName = "Cloud_01";
