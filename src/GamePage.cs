@@ -1280,8 +1280,7 @@ public class GamePage : Page, FSingleTouchableInterface
 		// Hide any bullets
 		for (int i = 0;i < _columns.Length; i++)
 		{
-			FSprite bullet= _columns[i].Bullet;
-			bullet.isVisible = false;
+			_columns[i].Bullet.isVisible = false;
 		}
 		_bird.setState(CharacterState.CharacterStateDeath, false);
 		_animatedFeatherExplosion.isVisible = true;
@@ -1422,15 +1421,13 @@ public class GamePage : Page, FSingleTouchableInterface
 		topSprite.color = Color.black;
 		_dialog.AddChild(topSprite);
 		
-		string message = "All out!";
-		FLabel messageLabel1 = new FLabel(Main.instance.kFontName, message);
+		FLabel messageLabel1 = new FLabel(Main.instance.kFontName, "All out!");
 		messageLabel1.x = Futile.screen.halfWidth;
 		messageLabel1.y = (Main.instance.halfHeight + Main.instance.height * kDialogHeight / 2) - messageLabel1.textRect.height;
 		messageLabel1.scale = 0.75f;
 		_dialog.AddChild(messageLabel1);
 		
-		string message2 = "Would you like to get more boosts?";
-		FLabel messageLabel2 = new FLabel(Main.instance.kFontName, message2);
+		FLabel messageLabel2 = new FLabel(Main.instance.kFontName, "Would you like to get more boosts?");
 		messageLabel2.x = Futile.screen.halfWidth;
 		messageLabel2.y = Main.instance.halfHeight;
 		messageLabel2.scale = 0.6f;
@@ -1507,8 +1504,7 @@ public class GamePage : Page, FSingleTouchableInterface
 		topSprite.color = Color.black;
 		_dialog.AddChild(topSprite);
 		
-		string message = "Your score has been tweeted!";
-		FLabel messageLabel1 = new FLabel(Main.instance.kFontName, message);
+		FLabel messageLabel1 = new FLabel(Main.instance.kFontName, "Your score has been tweeted!");
 		messageLabel1.x = Futile.screen.halfWidth;
 		messageLabel1.y = Main.instance.halfHeight;
 		messageLabel1.scale = 0.8f;	

@@ -141,8 +141,7 @@ public class MainPage : Page
         _cloudSprites = new List<FSprite>();
         
         _lastCloudSpriteIndex = -1;
-        FSprite tempSprite = new FSprite("Ground_01");
-        _pieceWidth = tempSprite.width;
+        _pieceWidth = new FSprite("Ground_01").width;
         float cloudX = 0;
         _lastCloudSpriteIndex = -1;
         while (cloudX < Futile.screen.width * 1.5f)

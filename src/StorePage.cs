@@ -54,8 +54,7 @@ public class StorePage : Page
 	        storeButton1.AddChild(coinSprite1);
 	        coinSprite1.x -= storeButton1.sprite.width / 2.0f - coinSprite1.width / 2.0f - Futile.screen.width * 0.02f;
 
-			string productTitle = GetProductTitle(item);
-			FLabel tempLabel = new FLabel(Main.instance.kFontName,productTitle);
+			FLabel tempLabel = new FLabel(Main.instance.kFontName,GetProductTitle(item));
 	        storeButton1.AddChild(tempLabel);
 	        tempLabel.alignment = FLabelAlignment.Left;
 	        tempLabel.x -= storeButton1.sprite.width * 0.3f;
@@ -251,13 +250,11 @@ public class StorePage : Page
         label.scale = 0.75f;
         _dialog.AddChild( label );
 
-		string priceString = string.Empty;
 		PurchasableItem item = Unibiller.GetPurchasableItemById("com.weltania.commanderduck.coin1");
-		priceString = item.localizedPriceString;
 		int coins = PlayerPrefs.GetInt("Coins");
 		int coinsNeeded = itemCost - coins;
 
-        FLabel label2 = new FLabel(Main.instance.kFontName,string.Format("You need {0} more coins to complete your purchase.\nBuy 2400 coins for {1}?",coinsNeeded,priceString));
+        FLabel label2 = new FLabel(Main.instance.kFontName,string.Format("You need {0} more coins to complete your purchase.\nBuy 2400 coins for {1}?",coinsNeeded,item.localizedPriceString));
 		label2.x = Futile.screen.halfWidth;
         label2.y = Main.instance.halfHeight;
         label2.scale = 0.6f;
