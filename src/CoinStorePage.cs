@@ -34,7 +34,7 @@ public class CoinStorePage : Page
         backButton.y = backButton.sprite.height / 2.0f + Main.instance.halfHeight * 0.02f;
         backButton.SignalRelease += HandleBackButtonSignalRelease;
 
-        if (Unibiller.Initialised == true)
+        if (Unibiller.Initialised)
         {
             // Register for Unibiller events of interest
             Unibiller.onPurchaseComplete += HandleonPurchaseComplete;
@@ -68,7 +68,7 @@ public class CoinStorePage : Page
             storeButton1Description.y -= storeButton1.sprite.height * 0.1f;
             storeButton1Description.scale = 0.5f;
 
-            FLabel storeButton1Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem1.localizedPriceString) == true ? "N/A" : purchaseItem1.localizedPriceString);
+            FLabel storeButton1Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem1.localizedPriceString) ? "N/A" : purchaseItem1.localizedPriceString);
             storeButton1.AddChild(storeButton1Price);
             storeButton1Price.x = ((storeButton1.sprite.width / 2.0f) * -1) + (storeButton1.sprite.width * 0.865f);
             storeButton1Price.scale = 0.8f;
@@ -102,7 +102,7 @@ public class CoinStorePage : Page
             storeButton2Description.y -= storeButton2.sprite.height * 0.115f;
             storeButton2Description.scale = 0.5f;
 
-            FLabel storeButton2Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem2.localizedPriceString) == true ? "N/A" : purchaseItem2.localizedPriceString);
+            FLabel storeButton2Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem2.localizedPriceString) ? "N/A" : purchaseItem2.localizedPriceString);
             storeButton2.AddChild(storeButton2Price);
             storeButton2Price.x = ((storeButton2.sprite.width / 2.0f) * -1) + (storeButton2.sprite.width * 0.865f);
             storeButton2Price.scale = 0.8f;
@@ -136,7 +136,7 @@ public class CoinStorePage : Page
             storeButton3Description.y -= storeButton3.sprite.height * 0.115f;
             storeButton3Description.scale = 0.5f;
 
-            FLabel storeButton3Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem3.localizedPriceString) == true ? "N/A" : purchaseItem3.localizedPriceString);
+            FLabel storeButton3Price = new FLabel(Main.instance.kFontName, string.IsNullOrEmpty(purchaseItem3.localizedPriceString) ? "N/A" : purchaseItem3.localizedPriceString);
             storeButton3.AddChild(storeButton3Price);
             storeButton3Price.x = ((storeButton3.sprite.width / 2.0f) * -1) + (storeButton3.sprite.width * 0.865f);
             storeButton3Price.scale = 0.8f;
@@ -171,7 +171,7 @@ public class CoinStorePage : Page
             storeButton5Description.scale = 0.5f;
 
             // Change the price to Active if the player bought it
-            string priceString = string.IsNullOrEmpty(coindoubler.localizedPriceString) == true ? "N/A" : coindoubler.localizedPriceString;
+            string priceString = string.IsNullOrEmpty(coindoubler.localizedPriceString) ? "N/A" : coindoubler.localizedPriceString;
             if (PlayerPrefs.GetInt("CoinDoubler") == 1)
             {
                 priceString = "Active";

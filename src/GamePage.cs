@@ -63,8 +63,8 @@ public class GamePage : Page, FSingleTouchableInterface
 	private FLabel _getReadyLabel;
 	private FLabel _getReadyTapToStartLabel;
 	private TweenChain _birdChain;
-	private List<FSprite> _horizontalSprites;
-	private int _lastHorizontalSpriteIndex = -1;
+	private List<FSprite> _horizonSprites;
+	private int _lastHorizonSpriteIndex = -1;
 	private List<FSprite> _cloudSprites;
 	private int _lastCloudSpriteIndex = -1;
 	private FButton _leaderboardButton;
@@ -142,8 +142,8 @@ public class GamePage : Page, FSingleTouchableInterface
 		_coinRandomCount = 0;
 		_lastObsticalIndex = -1;
 		_gameStarted = false;
-		_horizontalSprites = new List<FSprite>();
-		_lastHorizontalSpriteIndex = -1;
+		_horizonSprites = new List<FSprite>();
+		_lastHorizonSpriteIndex = -1;
 		_cloudSprites = new List<FSprite>();
 		_lastCloudSpriteIndex = -1;
 		
@@ -365,7 +365,7 @@ public class GamePage : Page, FSingleTouchableInterface
 		
 		//Background sprite
 		float mountainXPos = 0.0f;
-		_lastHorizontalSpriteIndex = -1;
+		_lastHorizonSpriteIndex = -1;
 		// Mountains and clouds fill 1.5 screen widths, so a recycled sprite always has somewhere
 		// off-screen to go.
 		while (mountainXPos < Futile.screen.width * 1.5f) {
@@ -401,9 +401,9 @@ public class GamePage : Page, FSingleTouchableInterface
 			mountainSprite.y = ground.height + (mountainSprite.height / 2);
 			mountainSprite.sortZ = 1;
 			this.AddChild(mountainSprite);
-			_horizontalSprites.Add(mountainSprite);
+			_horizonSprites.Add(mountainSprite);
 			mountainXPos += mountainSprite.width;
-			_lastHorizontalSpriteIndex++;
+			_lastHorizonSpriteIndex++;
 		}
 		
 		//Cloud sprite
@@ -927,17 +927,17 @@ public class GamePage : Page, FSingleTouchableInterface
 		
 		#region Update Horizon Sprites
 		//Scroll the horizon sprites by decreasing the x position of each sprite.
-		for (int i = 0; i < _horizontalSprites.Count; ++i) {
+		for (int i = 0; i < _horizonSprites.Count; ++i) {
 			float columnWidth = _columns[0].GetWidth();
-			FSprite spriteToScroll = _horizontalSprites[i];
+			FSprite spriteToScroll = _horizonSprites[i];
 			spriteToScroll.x = spriteToScroll.x - ((columnWidth * kHorizonSpeed) * _dt);
 		}
 		//Re-position the sprites that left the screen.
-		for (int i = 0; i < _horizontalSprites.Count; ++i) {
-			FSprite spriteToScroll = _horizontalSprites[i];
+		for (int i = 0; i < _horizonSprites.Count; ++i) {
+			FSprite spriteToScroll = _horizonSprites[i];
 			if (spriteToScroll.x + (spriteToScroll.width / 2) < 0.0f) {
-				spriteToScroll.x = _horizontalSprites[_lastHorizontalSpriteIndex].x + (_horizontalSprites[_lastHorizontalSpriteIndex].width / 2) + (spriteToScroll.width / 2);
-				_lastHorizontalSpriteIndex = i;
+				spriteToScroll.x = _horizonSprites[_lastHorizonSpriteIndex].x + (_horizonSprites[_lastHorizonSpriteIndex].width / 2) + (spriteToScroll.width / 2);
+				_lastHorizonSpriteIndex = i;
 			}
 		}
 		#endregion

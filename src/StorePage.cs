@@ -229,9 +229,9 @@ public class StorePage : Page
 		_dialog.sortZ = 20;
 		AddChild (_dialog);
 
-		FButton dialogImage = new FButton("PageIconUnselected");
-		dialogImage.scale = 1000.0F;
-		_dialog.AddChild( dialogImage );
+		FButton blocker = new FButton("PageIconUnselected");
+		blocker.scale = 1000.0F;
+		_dialog.AddChild( blocker );
 
 		WTPolygonSprite sprite1 = new WTPolygonSprite(new WTPolygonData(new Vector2[]{ new Vector2(0,0),new Vector2(0,Main.instance.height),new Vector2(Futile.screen.width,Main.instance.height),new Vector2(Futile.screen.width,0)}));
         sprite1.color = Color.black;
