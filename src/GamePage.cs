@@ -301,8 +301,8 @@ public class GamePage : Page, FSingleTouchableInterface
 			Prime31.PlayGameServices.unlockAchievement("YOUR_ACHIEVEMENT_ID_1", true);
 			
 			_bird.isInvisible = true;
-			// Both tweens share id 100. The rotation tween changes nothing visible; it is a timer
-			// that ends the power-up after kBoostInvisibleDuration.
+			// Both tweens share the bird's power-up tween id. The rotation tween changes nothing
+			// visible; it is a timer that ends the power-up after kBoostInvisibleDuration.
 			Go.to(_bird, 1.5f, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("alpha", 0.47f));
 			Go.to(_bird, kBoostInvisibleDuration, new TweenConfig().setId(Twirliebird.kPowerupTweenId).floatProp("rotation", 0f).onComplete(EndPowerup));
 		
